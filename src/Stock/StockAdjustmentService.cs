@@ -76,9 +76,9 @@ namespace Database.Repo.Stock
                     foreach (var item in details)
                     {
                         item.DocKey = header.DocKey;
-                        item.CDate = System.DateTime.UtcNow;
+                        item.CDate = global::System.DateTime.UtcNow;
                         item.CreatedBy = header.CreatedBy;
-                        item.MDate = System.DateTime.UtcNow;
+                        item.MDate = global::System.DateTime.UtcNow;
                         item.ModifiedBy = header.CreatedBy;
                         item.SubscribeId = header.SubscribeId;
                         _ctx.Add(item);
@@ -87,7 +87,7 @@ namespace Database.Repo.Stock
                     await transaction.CommitAsync();
                     result = "";
                 }
-                catch (System.Exception ex)
+                catch (global::System.Exception ex)
                 {
                     await transaction.RollbackAsync();
                     result = ex.ToString();
@@ -133,7 +133,7 @@ namespace Database.Repo.Stock
                         // it at 1.
                         updateHeader.UpdateCount = updateHeader.UpdateCount + 1;
                         updateHeader.ModifiedBy = header.ModifiedBy;
-                        updateHeader.MDate = System.DateTime.UtcNow;
+                        updateHeader.MDate = global::System.DateTime.UtcNow;
 
                         await _ctx.SaveChangesAsync();
 
@@ -168,7 +168,7 @@ namespace Database.Repo.Stock
                                 dbItem.LocCode = updateItem.LocCode;
 
                                 dbItem.ModifiedBy = header.ModifiedBy;
-                                dbItem.MDate = System.DateTime.UtcNow;
+                                dbItem.MDate = global::System.DateTime.UtcNow;
                             }
                             await _ctx.SaveChangesAsync();
                         }
@@ -177,9 +177,9 @@ namespace Database.Repo.Stock
                         foreach (var item in details.Where(x => x.DtlKey == 0))
                         {
                             item.DocKey = updateHeader.DocKey;
-                            item.CDate = System.DateTime.UtcNow;
+                            item.CDate = global::System.DateTime.UtcNow;
                             item.CreatedBy = header.CreatedBy;
-                            item.MDate = System.DateTime.UtcNow;
+                            item.MDate = global::System.DateTime.UtcNow;
                             item.ModifiedBy = header.CreatedBy;
                             item.SubscribeId = header.SubscribeId;
                             _ctx.Add(item);
@@ -190,7 +190,7 @@ namespace Database.Repo.Stock
                         result = "";
                     }
                 }
-                catch (System.Exception ex)
+                catch (global::System.Exception ex)
                 {
                     await transaction.RollbackAsync();
                     result = "Error:" + ex.ToString();
@@ -214,7 +214,7 @@ namespace Database.Repo.Stock
                 await _ctx.SaveChangesAsync();
                 result = "";
             }
-            catch (System.Exception ex)
+            catch (global::System.Exception ex)
             {
                 result = "Error:" + ex.ToString();
             }
@@ -243,7 +243,7 @@ namespace Database.Repo.Stock
                         updateHeader.Cancelled = true;
                         updateHeader.UpdateCount = updateHeader.UpdateCount + 1;
                         updateHeader.ModifiedBy = auditedBy;
-                        updateHeader.MDate = System.DateTime.UtcNow;
+                        updateHeader.MDate = global::System.DateTime.UtcNow;
                         await _ctx.SaveChangesAsync();
 
                         var updateItem = new CancelDocumentReason();
@@ -253,7 +253,7 @@ namespace Database.Repo.Stock
                         updateItem.DocType = "AJ";
                         updateItem.Reason = reason;
                         updateItem.AuditedBy = auditedBy;
-                        updateItem.AuditedDate = System.DateTime.UtcNow;
+                        updateItem.AuditedDate = global::System.DateTime.UtcNow;
                         updateItem.SubscribeId = subscribeId;
                         _ctx.Add(updateItem);
                         await _ctx.SaveChangesAsync();
@@ -262,7 +262,7 @@ namespace Database.Repo.Stock
                         result = "";
                     }
                 }
-                catch (System.Exception ex)
+                catch (global::System.Exception ex)
                 {
                     await transaction.RollbackAsync();
                     result = "Error:" + ex.ToString();

@@ -1,0 +1,6 @@
+namespace Database.Repo.POS
+{
+    public interface IPOSOrderService
+    {
+    }
+}
