@@ -97,6 +97,23 @@ namespace Database.Repo.Tests
             dynamic third = Header(7, "ann");
             await Add(third);
             Assert.Equal(DocType + "-042", third.DocNo);
+
+            // A request that read the counter before another one saved it may not reuse the number.
+            using (var early = NewContext())
+            {
+                Counter(early);
+                await Add(Header(7, "ann"));
+                Assert.Equal("", await NewService(early).AddRecord(Header(7, "ann"), new List<TDtl>()));
+            }
+            using (var ctx = NewContext())
+            {
+                var numbers = ctx.Set<THeader>().AsEnumerable().Select(x => (string)((dynamic)x).DocNo).ToList();
+                Assert.Equal(numbers.Count, numbers.Distinct().Count());
+            }
+
+            dynamic otherSubscriber = Header(8, "eve");
+            await Add(otherSubscriber);
+            Assert.Equal(DocType + "-00001", otherSubscriber.DocNo);
         }
 
         [Fact]
@@ -174,6 +191,7 @@ namespace Database.Repo.Tests
                 Assert.True(Find(ctx, docKey).Cancelled);
             }
             Assert.Equal("carol", await Run(s => s.GetCancelledBy(docKey, 7)));
+            Assert.Equal("", await Run(s => s.GetCancelledBy(docKey + 1, 7)));
             Assert.Equal("NotFound", await Run(s => s.CancelRecord(docKey + 1, "typo", "carol", 7)));
         }
     }

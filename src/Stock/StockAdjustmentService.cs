@@ -31,9 +31,11 @@ namespace Database.Repo.Stock
             {
                 try
                 {
-                    // The counter lookup filters only on DocType, not on SubscribeId, so one "AJ"
-                    // row is read and advanced whatever tenant the header belongs to.
-                    var _docNoSetting = await _ctx.DocumentNumbers.FirstOrDefaultAsync(x => x.DocType == "AJ");
+                    // Each subscriber has its own "AJ" counter row. It is advanced in the database
+                    // before it is read, which holds the row for this transaction, so two requests
+                    // at once cannot take the same number.
+                    await _ctx.DocumentNumbers.Where(x => x.DocType == "AJ" && x.SubscribeId == header.SubscribeId).ExecuteUpdateAsync(s => s.SetProperty(x => x.DocNo, x => x.DocNo + 1));
+                    var _docNoSetting = await _ctx.DocumentNumbers.AsNoTracking().FirstOrDefaultAsync(x => x.DocType == "AJ" && x.SubscribeId == header.SubscribeId);
                     int _docNo = 0;
                     int _docPadding = 0;
                     // With no counter row, this document becomes number 1 and a row is seeded with
@@ -54,7 +56,6 @@ namespace Database.Repo.Stock
                     }
                     else
                     {
-                        _docNoSetting.DocNo = _docNoSetting.DocNo + 1;
                         _docNo = _docNoSetting.DocNo;
                         _docPadding = _docNoSetting.DocPadding;
                     }
@@ -272,15 +273,14 @@ namespace Database.Repo.Stock
         }
 
         /// <summary>
-        /// Returns who cancelled the document. If no reason row exists, the null dereference throws
-        /// to the caller, because this method has no catch.
+        /// Returns who cancelled the document, or "" if no reason row exists.
         /// </summary>
         public async Task<string> GetCancelledBy(int docKey, int subscribeId)
         {
             string result = "";
 
             var updateItem = await _ctx.CancelDocumentReasons.FirstOrDefaultAsync(x => x.DocNo == docKey && x.DocType == "AJ" && x.SubscribeId == subscribeId);
-            result = updateItem.AuditedBy;
+            result = updateItem != null ? updateItem.AuditedBy : "";
 
             return result;
         }

@@ -10,8 +10,8 @@ using System.Threading.Tasks;
 namespace Database.Repo.Stock
 {
     /// <summary>
-    /// Keeps stock-receipt ("RC") headers and their lines, plus the shared running-number row and
-    /// the cancel reasons. Every query filters by SubscribeId.
+    /// Keeps stock-receipt ("RC") headers and their lines, plus each subscriber's running-number
+    /// row and the cancel reasons. Every query filters by SubscribeId.
     /// </summary>
     public class StockReceivedService : IStockReceivedService
     {
@@ -35,7 +35,10 @@ namespace Database.Repo.Stock
                 // number 1 with 5-digit padding.
                 int newDocNo = 1;
                 int pad = 5;
-                var documentNumber = await _ctx.DocumentNumbers.FirstOrDefaultAsync(x => x.DocType == "RC");
+                // The counter is advanced in the database before it is read, which holds the row for
+                // this transaction, so two receipts at once cannot take the same number.
+                await _ctx.DocumentNumbers.Where(x => x.DocType == "RC" && x.SubscribeId == header.SubscribeId).ExecuteUpdateAsync(s => s.SetProperty(x => x.DocNo, x => x.DocNo + 1));
+                var documentNumber = await _ctx.DocumentNumbers.AsNoTracking().FirstOrDefaultAsync(x => x.DocType == "RC" && x.SubscribeId == header.SubscribeId);
 
                 if (documentNumber == null)
                 {
@@ -51,7 +54,6 @@ namespace Database.Repo.Stock
                 {
                     // The counter is increased before use, so the stored DocNo is always the last
                     // number issued.
-                    documentNumber.DocNo = documentNumber.DocNo + 1; 
                     newDocNo = documentNumber.DocNo;
                     pad = documentNumber.DocPadding;
                 }
@@ -249,12 +251,12 @@ namespace Database.Repo.Stock
 
         /// <summary>
         /// Returns the AuditedBy of the first "RC" cancel reason found for this number and
-        /// subscriber.
+        /// subscriber, or "" if there is none.
         /// </summary>
         public async Task<string> GetCancelledBy(int docNo, int subscribeId)
         {
             var reason = await _ctx.CancelDocumentReasons.FirstOrDefaultAsync(x => x.DocNo == docNo && x.DocType == "RC" && x.SubscribeId == subscribeId);
-            var AuditedBy = reason.AuditedBy;
+            var AuditedBy = reason != null ? reason.AuditedBy : "";
             return AuditedBy;
         }
     }
