@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Database.Model;
 using Database.Model.System;
 using Database.Repo.System;
+using Microsoft.EntityFrameworkCore;
 using Xunit;
 
 namespace Database.Repo.Tests
@@ -73,7 +74,12 @@ namespace Database.Repo.Tests
             new SystemService(ctx).ReportErrorLog(new SystemErrorLog { ErrorMessage = "disk full" });
 
             using var check = NewContext();
-            Assert.Equal("disk full", Assert.Single(check.SystemErrorLogs).ErrorMessage);
+            var saved = Assert.Single(check.SystemErrorLogs);
+            Assert.Equal("disk full", saved.ErrorMessage);
+
+            var failing = new SystemErrorLog { Id = saved.Id, ErrorMessage = "again" };
+            using var again = NewContext();
+            Assert.ThrowsAny<DbUpdateException>(() => new SystemService(again).ReportErrorLog(failing));
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Database.Repo.System
         /// </summary>
         Task<bool> IsAllowAccess(string UserId, string url, int SystemType);
         /// <summary>
-        /// Returns nothing, so a caller cannot learn whether the log was written.
+        /// Returns once the log is written; a failed save throws to the caller.
         /// </summary>
         void ReportErrorLog(SystemErrorLog error);
     }

@@ -80,10 +80,10 @@ namespace Database.Repo.System
             return true;
         }
 
-        public async void ReportErrorLog(SystemErrorLog error)
+        public void ReportErrorLog(SystemErrorLog error)
         {
             _ctx.Add(error);
-            await _ctx.SaveChangesAsync();
+            _ctx.SaveChanges();
         }
     }
 }
