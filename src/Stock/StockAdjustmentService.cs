@@ -34,8 +34,9 @@ namespace Database.Repo.Stock
                     // Each subscriber has its own "AJ" counter row. It is advanced in the database
                     // before it is read, which holds the row for this transaction, so two requests
                     // at once cannot take the same number.
-                    await _ctx.DocumentNumbers.Where(x => x.DocType == "AJ" && x.SubscribeId == header.SubscribeId).ExecuteUpdateAsync(s => s.SetProperty(x => x.DocNo, x => x.DocNo + 1));
-                    var _docNoSetting = await _ctx.DocumentNumbers.AsNoTracking().FirstOrDefaultAsync(x => x.DocType == "AJ" && x.SubscribeId == header.SubscribeId);
+                    var _counter = _ctx.DocumentNumbers.Where(x => x.DocType == "AJ" && x.SubscribeId == header.SubscribeId);
+                    await _counter.ExecuteUpdateAsync(s => s.SetProperty(x => x.DocNo, x => x.DocNo + 1));
+                    var _docNoSetting = await _counter.AsNoTracking().FirstOrDefaultAsync();
                     int _docNo = 0;
                     int _docPadding = 0;
                     // With no counter row, this document becomes number 1 and a row is seeded with

@@ -37,8 +37,9 @@ namespace Database.Repo.Stock
                 int pad = 5;
                 // The counter is advanced in the database before it is read, which holds the row for
                 // this transaction, so two receipts at once cannot take the same number.
-                await _ctx.DocumentNumbers.Where(x => x.DocType == "RC" && x.SubscribeId == header.SubscribeId).ExecuteUpdateAsync(s => s.SetProperty(x => x.DocNo, x => x.DocNo + 1));
-                var documentNumber = await _ctx.DocumentNumbers.AsNoTracking().FirstOrDefaultAsync(x => x.DocType == "RC" && x.SubscribeId == header.SubscribeId);
+                var counter = _ctx.DocumentNumbers.Where(x => x.DocType == "RC" && x.SubscribeId == header.SubscribeId);
+                await counter.ExecuteUpdateAsync(s => s.SetProperty(x => x.DocNo, x => x.DocNo + 1));
+                var documentNumber = await counter.AsNoTracking().FirstOrDefaultAsync();
 
                 if (documentNumber == null)
                 {
