@@ -95,12 +95,12 @@ namespace Database.Repo
 
             // pageIndex is 1-based: page 1 skips 0 rows; page 3 with pageSize 20 skips 40 and
             // takes up to 20.
-            var ss = await source.Skip((pageIndex - 1) * pageSize).Take(pageSize).AsNoTracking().ToListAsync();
+            var data = await source.Skip((pageIndex - 1) * pageSize).Take(pageSize).AsNoTracking().ToListAsync();
             // Counts the unpaged source so Total covers every matching row; this runs as a second,
             // synchronous query.
             int count = source.AsNoTracking().Count();
 
-            PaginatedReponse<T> response = new PaginatedReponse<T>(ss, count);
+            PaginatedReponse<T> response = new PaginatedReponse<T>(data, count);
             // Rounds up so a partial last page counts: 45 rows at pageSize 20 gives 3 pages.
             var totalPages = Math.Ceiling((double)count / pageSize);
 

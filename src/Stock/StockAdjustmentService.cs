@@ -248,16 +248,16 @@ namespace Database.Repo.Stock
                         updateHeader.MDate = global::System.DateTime.UtcNow;
                         await _ctx.SaveChangesAsync();
 
-                        var updateItem = new CancelDocumentReason();
+                        var newReason = new CancelDocumentReason();
                         // The reason row's DocNo holds the document's DocKey, not its "AJ-"
                         // number. GetCancelledBy matches on the same value.
-                        updateItem.DocNo = docKey;
-                        updateItem.DocType = "AJ";
-                        updateItem.Reason = reason;
-                        updateItem.AuditedBy = auditedBy;
-                        updateItem.AuditedDate = global::System.DateTime.UtcNow;
-                        updateItem.SubscribeId = subscribeId;
-                        _ctx.Add(updateItem);
+                        newReason.DocNo = docKey;
+                        newReason.DocType = "AJ";
+                        newReason.Reason = reason;
+                        newReason.AuditedBy = auditedBy;
+                        newReason.AuditedDate = global::System.DateTime.UtcNow;
+                        newReason.SubscribeId = subscribeId;
+                        _ctx.Add(newReason);
                         await _ctx.SaveChangesAsync();
 
                         await transaction.CommitAsync();
@@ -280,8 +280,8 @@ namespace Database.Repo.Stock
         {
             string result = "";
 
-            var updateItem = await _ctx.CancelDocumentReasons.FirstOrDefaultAsync(x => x.DocNo == docKey && x.DocType == "AJ" && x.SubscribeId == subscribeId);
-            result = updateItem != null ? updateItem.AuditedBy : "";
+            var reason = await _ctx.CancelDocumentReasons.FirstOrDefaultAsync(x => x.DocNo == docKey && x.DocType == "AJ" && x.SubscribeId == subscribeId);
+            result = reason != null ? reason.AuditedBy : "";
 
             return result;
         }

@@ -62,12 +62,12 @@ namespace Database.Repo.Stock
                 // transaction.
                 await _ctx.SaveChangesAsync();
                 // For example, DocNo 42 with padding 5 gives "RC-00042".
-                string newDoKey = "RC-" + newDocNo.ToString("D" + pad.ToString());
+                string formattedDocNo = "RC-" + newDocNo.ToString("D" + pad.ToString());
 
 
                 //feeding
                 header.PostedDate = header.DocDate;
-                header.DocNo = newDoKey;
+                header.DocNo = formattedDocNo;
                 header.UpdateCount = 1;
                 _ctx.Add(header);
                 // The header is saved before the lines because each line copies header.DocKey as
