@@ -278,12 +278,8 @@ namespace Database.Repo.Stock
         /// </summary>
         public async Task<string> GetCancelledBy(int docKey, int subscribeId)
         {
-            string result = "";
-
             var reason = await _ctx.CancelDocumentReasons.FirstOrDefaultAsync(x => x.DocNo == docKey && x.DocType == "AJ" && x.SubscribeId == subscribeId);
-            result = reason != null ? reason.AuditedBy : "";
-
-            return result;
+            return reason != null ? reason.AuditedBy : "";
         }
     }
 }

@@ -62,10 +62,8 @@ namespace Database.Repo.Stock
                 // transaction.
                 await _ctx.SaveChangesAsync();
                 // For example, DocNo 42 with padding 5 gives "RC-00042".
-                string formattedDocNo = "RC-" + newDocNo.ToString("D" + pad.ToString());
+                string formattedDocNo = "RC-" + newDocNo.ToString("D" + pad);
 
-
-                //feeding
                 header.PostedDate = header.DocDate;
                 header.DocNo = formattedDocNo;
                 header.UpdateCount = 1;
@@ -257,8 +255,7 @@ namespace Database.Repo.Stock
         public async Task<string> GetCancelledBy(int docNo, int subscribeId)
         {
             var reason = await _ctx.CancelDocumentReasons.FirstOrDefaultAsync(x => x.DocNo == docNo && x.DocType == "RC" && x.SubscribeId == subscribeId);
-            var AuditedBy = reason != null ? reason.AuditedBy : "";
-            return AuditedBy;
+            return reason != null ? reason.AuditedBy : "";
         }
     }
 }
